@@ -52,4 +52,4 @@ public enum TerrainKind {
 /// </summary>
 public enum Zone { Mountains, Caves, Meteors, CityWall, CityInterior, CityTarget, Cleared }
 public enum TitleMode { Instructions, ScoreRanking, ScoreTable, Demo }
-public enum BombStatus { Firing, Slowing, Falling }
+public enum BombStatus { Drop, Slowing, Falling }

@@ -172,7 +172,7 @@ public class Game1 : Game
         Matrix uiMatrix = Matrix.CreateScale(2.7f) * scale;
 
         // The world is drawn only in these modes; the HUD below is drawn in every mode.
-        if (_world.Mode is GameMode.Playing or GameMode.RoundResult or GameMode.CampaignClear or GameMode.RealLifeNotice)
+        if (_world.Mode is GameMode.Title or GameMode.Demo or GameMode.Game or GameMode.Paused)
         {
             // Camera first, then UI scale, so camera offsets are in world units before scaling.
             var cameraMatrix = _world.GetCameraMatrix() * uiMatrix;

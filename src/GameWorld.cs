@@ -200,7 +200,7 @@ public sealed class GameWorld
         // RestartingZone is true only for the duration of this SetZone call. AdvanceZone calls
         // SetZone with it false.
         RestartingZone = true;
-        _terrain.SetZone(this, Zone, forceRegenerate: true);
+        _terrain.SetZone(this, Zone, reset: true);
         RestartingZone = false;
 
         // The camera was reset to 0 above, so the player starts at (75, 16).
@@ -448,7 +448,7 @@ public sealed class GameWorld
                 }
                 else if (other is EnemyBase enemy)
                 {
-                    enemy.HitByProjectile(this, isBomb: false);
+                    enemy.HitByProjectile(this, fromBomb: false);
                     bullet.Alive = false;
                     break;
                 }
@@ -470,7 +470,7 @@ public sealed class GameWorld
                 }
                 else if (other is EnemyBase enemy)
                 {
-                    enemy.HitByProjectile(this, isBomb: true);
+                    enemy.HitByProjectile(this, fromBomb: true);
                     bomb.Explode(this);
                     break;
                 }
@@ -496,7 +496,7 @@ public sealed class GameWorld
         };
         if (Zone == Zone.Mountains) Playthrough++;
         // Unlike RestartRoom, the terrain is not forced to regenerate here.
-        _terrain.SetZone(this, Zone, forceRegenerate: false);
+        _terrain.SetZone(this, Zone, reset: false);
         Audio.PlayZoneMusic(this);
     }
 

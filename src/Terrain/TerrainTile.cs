@@ -135,7 +135,7 @@ public sealed class TerrainTile : Entity
         };
 
         ResourceKey frameKey = Kind == TerrainKind.BuildingCeiling
-            ? (BuildingType == 4 ? ResourceKey.BkBuilding84 : ResourceKey.BkBuilding83)
+            ? (BuildingType == 4 ? ResourceKey.TerrainBuildingCeiling1 : ResourceKey.TerrainBuildingCeiling0)
             : (ResourceKey)(80 + style);
 
         DrawTexture(spriteBatch, resources.GetTexture(frameKey), Color.White, Position);

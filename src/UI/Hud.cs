@@ -35,7 +35,7 @@ public sealed class Hud
             // A zero or negative width draws nothing.
             if(fuelWidth>0)spriteBatch.Draw(gauge1,new Vector2(gaugeX,10),new Rectangle(0,0,fuelWidth,gauge1.Height),Color.White);
         }
-        var icon=resources.GetTexture((world.Settings.SoundEnabled?ResourceKey.SoundOn:ResourceKey.SoundOff));
+        var icon=resources.GetTexture((world.Settings.SoundEnabled?ResourceKey.SoundIcon1:ResourceKey.SoundIcon0));
         if(icon!=null)spriteBatch.Draw(icon,new Vector2(w-30f,10),Color.White);
         if(world.Mode==GameMode.Game)
         {
