@@ -251,6 +251,7 @@ public sealed class ResourceManager
 
     private static void EnsureMasterVolume()
     {
+        SoundEffect.MasterVolume = GameConstants.MASTER_AUDIO_VOLUME;
     }
 
     /// <summary>
