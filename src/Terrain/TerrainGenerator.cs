@@ -520,7 +520,7 @@ public sealed class TerrainGenerator
 			// A rising floor moves the ceiling first and the floor five columns later. A falling
 			// floor drops at once and the ceiling may follow five columns later. This staging
 			// keeps the passage open.
-			bool goUp = _terrainCityFloorY - world.CameraY < minHeight || _terrainCityFloorY - world.CameraY <= maxHeight && world.Random(1) == 0;
+			bool goUp = _terrainCityFloorY - world.CameraY > maxHeight || _terrainCityFloorY - world.CameraY >= minHeight && world.Random(1) == 0;
 			_buildingHeight = 16f * (world.Random(20) + 4);
 			if (goUp)
 			{
