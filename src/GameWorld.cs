@@ -166,6 +166,7 @@ public sealed class GameWorld
         BonusLifeAwarded = false;
         Score = 0;
         ScoreThisLife = 0;
+        GameStep = 0;
         Zone = Zone.Mountains;
         CameraX = 0;
         CameraY = 0;
@@ -280,6 +281,9 @@ public sealed class GameWorld
                 break;
             case GameMode.Paused:
                 _pause.Update(this);
+                break;
+            case GameMode.Demo when Input.FirePressed || Input.BombPressed:
+                BeginGame(false);
                 break;
             case GameMode.Demo:
             case GameMode.Game:
