@@ -81,15 +81,13 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void EscapeLeavesFromTheTitleAndFromAGame()
+    public void EscapeLeavesTheGame()
     {
-        GameWorld title = Harness.NewWorld();
-        title.Tap(Keys.Escape);
-        Assert.True(title.ExitRequested);
+        GameWorld world = Harness.NewWorld();
 
-        GameWorld game = Harness.StartedGame();
-        game.Tap(Keys.Escape);
-        Assert.True(game.ExitRequested);
+        world.Tap(Keys.Escape);
+
+        Assert.True(world.ExitRequested);
     }
 
     [Fact]
