@@ -21,9 +21,9 @@ public sealed class DemoRecorder
     public void RecordStep(int gameStep, int x, int y, bool fire, bool bomb) { if (!IsRecording || _steps.Count >= 7000) return; _steps.Add(gameStep); _xaxis.Add(x); _yaxis.Add(y); _fire.Add(fire); _bomb.Add(bomb); }
     /// <summary>
     /// The file is rewritten only when this life's score beats the stored demo score and at least
-    /// one step was recorded.
+    /// one step was recorded. Otherwise the stored demo is loaded back.
     /// </summary>
-    public void StopRecording(GameWorld world) { if (!IsRecording) return; IsRecording = false; if (world.ScoreThisLife <= DemoScore || _steps.Count == 0) return; DemoScore = world.ScoreThisLife; Save(); }
+    public void StopRecording(GameWorld world) { if (!IsRecording) return; IsRecording = false; if (world.ScoreThisLife <= DemoScore || _steps.Count == 0) { Load(); return; } DemoScore = world.ScoreThisLife; Save(); }
     public void BeginPlayback() { IsPlaying = true; IsRecording = false; _playbackIndex = 0; }
     /// <summary>
     /// Steps must be ascending. Returns false when not playing or past the last entry, which means
