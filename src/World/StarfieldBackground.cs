@@ -42,7 +42,7 @@ public sealed class StarfieldBackground
         {
             // 2 × 1.5 = 3 units per step. The offset wraps at 400, the width of each copy.
             _scrollX += world.ScrollSpeed * 1.5f;
-            if (_scrollX >= 400) _scrollX = 0;
+            if (_scrollX >= 400) _scrollX -= 400;
         }
     }
 
