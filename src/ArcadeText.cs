@@ -10,7 +10,7 @@ namespace TerrainRaider;
 /// </summary>
 public static class ArcadeText
 {
-    private const float CHAR_SCALE = 0.6944444f;
+    private const float CHAR_SCALE = GameConstants.FONT_SCALE;
 
     /// <summary>
     /// Scaled by the same CHAR_SCALE as Draw, so layout from Measure matches what is drawn.

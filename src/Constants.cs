@@ -17,9 +17,6 @@ public static class GameConstants
     public const int TILE_SIZE = 16;
     public const float SCROLL_SPEED = 2f;
     public const float PLAYER_SPEED = 2.5f, PLAYER_SPEED_BOOSTED = 3f, FUEL_DRAIN_PER_SECOND = 1.8f;
-    /// <summary>
-    /// MAX_RECORDING_STEPS must stay equal to the literal 7000 in DemoRecorder.RecordStep.
-    /// </summary>
     public const int STARTING_LIVES = 3, BONUS_LIFE_SCORE = 10000, MAX_BOMBS = 2, BULLET_COOLDOWN_FRAMES = 10, BOMB_COOLDOWN_FRAMES = 10, MAX_RECORDING_STEPS = 7000;
     public const int RNG_BASE_SEED = 54321;
     private const int WRAP_THRESHOLD = 384;

@@ -43,13 +43,13 @@ public abstract class Entity
     /// Assumes a 400 by 400 camera window starting at (camX, camY), widened on every side by
     /// border.
     /// </summary>
-    public bool IsVisible(float camX, float camY, float border = 32f)
+    public bool IsVisible(float camX, float camY, float border = GameConstants.VISIBILITY_BORDER)
     {
         Rectangle b = Bounds;
         return b.Right >= camX - border
-               && b.Left <= camX + 400f + border
+               && b.Left <= camX + GameConstants.VIEW_WIDTH + border
                && b.Bottom >= camY - border
-               && b.Top <= camY + 400f + border;
+               && b.Top <= camY + GameConstants.VIEW_HEIGHT + border;
     }
 
     /// <summary>
@@ -64,7 +64,7 @@ public abstract class Entity
             return;
         }
 
-        if (IsVisible(world.CameraX, world.CameraY, 32f))
+        if (IsVisible(world.CameraX, world.CameraY, GameConstants.VISIBILITY_BORDER))
         {
             _hasBeenOnScreen = true;
             return;
@@ -72,7 +72,7 @@ public abstract class Entity
 
         // Requires a prior sighting, so an object spawned left of the camera is not removed before
         // it is ever seen.
-        if (_hasBeenOnScreen && Bounds.Right < world.CameraX - 32f)
+        if (_hasBeenOnScreen && Bounds.Right < world.CameraX - GameConstants.VISIBILITY_BORDER)
         {
             Alive = false;
         }

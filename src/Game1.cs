@@ -25,7 +25,7 @@ public class Game1 : Game
         IsMouseVisible = false;
         Window.Title = "Terrain Raider";
         IsFixedTimeStep = true;
-        TargetElapsedTime = System.TimeSpan.FromSeconds(1.0 / 60.0);
+        TargetElapsedTime = System.TimeSpan.FromSeconds(1.0 / GameConstants.ROOM_SPEED);
         // No hardware mode switch gives a borderless window covering the display instead of a
         // display mode change.
         _graphics.HardwareModeSwitch = false;
@@ -42,8 +42,8 @@ public class Game1 : Game
             GraphicsDevice = GraphicsDevice,
             ScreenWidth = screenWidth,
             ScreenHeight = screenHeight,
-            AdjustedVirtualWidth = 1080,
-            AdjustedVirtualHeight = 1080
+            AdjustedVirtualWidth = GameConstants.LOGICAL_WIDTH,
+            AdjustedVirtualHeight = GameConstants.LOGICAL_HEIGHT
         };
 
         ApplyBorderlessDisplaySize();
@@ -169,7 +169,7 @@ public class Game1 : Game
         Matrix scale = _gameContext.ScaleMatrix;
         // 400 × 2.7 = 1080, so the 400-unit view used by Entity.IsVisible fills the 1080 virtual
         // square.
-        Matrix uiMatrix = Matrix.CreateScale(2.7f) * scale;
+        Matrix uiMatrix = Matrix.CreateScale(GameConstants.CONTENT_SCALE) * scale;
 
         // The world is drawn only in these modes; the HUD below is drawn in every mode.
         if (_world.Mode is GameMode.Title or GameMode.Demo or GameMode.Game or GameMode.Paused)

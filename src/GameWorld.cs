@@ -31,9 +31,9 @@ public sealed class GameWorld
 
     public Color TerrainColour { get; set; } = Color.Red;
     private float ViewAnchorX { get; set; } = 200;
-    public float ScrollSpeed { get; } = 2;
+    public float ScrollSpeed { get; } = GameConstants.SCROLL_SPEED;
     public int Playthrough { get; private set; } = 1;
-    public int Lives { get; private set; } = 3;
+    public int Lives { get; private set; } = GameConstants.STARTING_LIVES;
     public int Score { get; set; }
     public int ScoreThisLife { get; private set; }
     public int HighScore { get; set; }
@@ -57,7 +57,7 @@ public sealed class GameWorld
     public float ZoneFinishTimer { get; set; }
     private float PlayerDeadTimer { get; set; } = -1;
     public bool RestartingZone { get; private set; } = true;
-    private Random Rng { get; set; } = new Random(54321);
+    private Random Rng { get; set; } = new Random(GameConstants.RNG_BASE_SEED);
 
     public readonly List<Entity> Entities = [];
     private readonly List<GameMessage> _messages = [];
@@ -111,8 +111,8 @@ public sealed class GameWorld
         // The seed is the playthrough-th value drawn from a generator seeded 54321, so a given
         // playthrough always produces the same random sequence. A playthrough of 0 or less keeps
         // 54321.
-        var r = new Random(54321);
-        int seed = 54321;
+        var r = new Random(GameConstants.RNG_BASE_SEED);
+        int seed = GameConstants.RNG_BASE_SEED;
         for (int i = 0; i < playthrough; i++) seed = r.Next(100000);
         Rng = new Random(seed);
     }
@@ -162,7 +162,7 @@ public sealed class GameWorld
     {
         Mode = demo ? GameMode.Demo : GameMode.Game;
         Playthrough = 1;
-        Lives = 3;
+        Lives = GameConstants.STARTING_LIVES;
         BonusLifeAwarded = false;
         Score = 0;
         ScoreThisLife = 0;
@@ -321,7 +321,7 @@ public sealed class GameWorld
 
         // The bonus life is given once per game at 10000 points, because BonusLifeAwarded is reset
         // only in BeginGame.
-        if (!BonusLifeAwarded && Score >= 10000)
+        if (!BonusLifeAwarded && Score >= GameConstants.BONUS_LIFE_SCORE)
         {
             BonusLifeAwarded = true;
             Lives++;
@@ -348,7 +348,7 @@ public sealed class GameWorld
         if (!ZoneFinish && Zone != Zone.CityTarget && !PlayerDead && Mode is GameMode.Demo or GameMode.Game)
         {
             ZoneFinishTimer += 1;
-            if (ZoneFinishTimer >= 60)
+            if (ZoneFinishTimer >= GameConstants.ROOM_SPEED)
             {
                 ZoneFinishTimer = 0;
                 // The countdown stops at 0. ZoneFinish is set only when it reaches zero from
@@ -396,10 +396,10 @@ public sealed class GameWorld
         // Once the anchor passes 1248, the camera, terrain and every entity shift left together by
         // 576. For example, 1250 becomes 674. Relative positions are kept while coordinates stay
         // bounded.
-        if (ViewAnchorX <= 1248) return;
+        if (ViewAnchorX <= GameConstants.WRAP_TRIGGER_X) return;
 
         TerrainResetting = true;
-        int shift = -576;
+        int shift = -GameConstants.WRAP_OFFSET;
         ViewAnchorX += shift;
         CameraX += shift;
         _terrain.ShiftX(shift);

@@ -15,10 +15,9 @@ public sealed class DemoRecorder
     public DemoRecorder() { var d = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TerrainRaider", "Saves"); Directory.CreateDirectory(d); _path = Path.Combine(d, "gameplay.dat"); Load(); }
     public void BeginRecording() { _steps.Clear(); _xaxis.Clear(); _yaxis.Clear(); _fire.Clear(); _bomb.Clear(); IsRecording = true; IsPlaying = false; }
     /// <summary>
-    /// 7000 matches MAX_RECORDING_STEPS. Later steps are dropped silently while recording
-    /// continues.
+    /// Steps past MAX_RECORDING_STEPS are dropped silently while recording continues.
     /// </summary>
-    public void RecordStep(int gameStep, int x, int y, bool fire, bool bomb) { if (!IsRecording || _steps.Count >= 7000) return; _steps.Add(gameStep); _xaxis.Add(x); _yaxis.Add(y); _fire.Add(fire); _bomb.Add(bomb); }
+    public void RecordStep(int gameStep, int x, int y, bool fire, bool bomb) { if (!IsRecording || _steps.Count >= GameConstants.MAX_RECORDING_STEPS) return; _steps.Add(gameStep); _xaxis.Add(x); _yaxis.Add(y); _fire.Add(fire); _bomb.Add(bomb); }
     /// <summary>
     /// The file is rewritten only when this life's score beats the stored demo score and at least
     /// one step was recorded. Otherwise the stored demo is loaded back.

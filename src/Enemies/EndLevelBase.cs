@@ -12,8 +12,8 @@ public sealed class EndLevelBase : EnemyBase
         Width = 32;
         Height = 32;
         Origin = new Vector2(16, 32);
-        Depth = 0;
-        ScoreValue = 800;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_END_LEVEL_BASE;
     }
 
     /// <summary>

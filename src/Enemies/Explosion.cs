@@ -21,7 +21,7 @@ public sealed class Explosion : Entity
         Width = 32;
         Height = 32;
         Origin = new Vector2(16, 16);
-        Depth = -2000;
+        Depth = GameConstants.DEPTH_EXPLOSION;
         // With score text the explosion lives 60 updates whatever the animation does; without it,
         // it dies when the 6 frames finish.
         _textTimer = string.IsNullOrEmpty(scoreText) ? 0 : 60;

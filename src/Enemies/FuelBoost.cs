@@ -12,8 +12,8 @@ public sealed class FuelBoost : EnemyBase
         Width = 16;
         Height = 16;
         Origin = new Vector2(8, 16);
-        Depth = 0;
-        ScoreValue = 150;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_FUEL_TANK;
     }
 
     protected override void OnDestroyed(GameWorld world, bool fromBomb)

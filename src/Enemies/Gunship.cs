@@ -20,8 +20,8 @@ public sealed class Gunship : EnemyBase
         Width = 32;
         Height = 16;
         Origin = new Vector2(16, 8);
-        Depth = 0;
-        ScoreValue = 200;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_GUNSHIP;
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ public sealed class Gunship : EnemyBase
         _timer++;
         _animation = (_animation + 0.25f) % 5f;
 
-        if (!_playedSound && IsVisible(world.CameraX, world.CameraY, 32))
+        if (!_playedSound && IsVisible(world.CameraX, world.CameraY, GameConstants.VISIBILITY_BORDER))
         {
             _playedSound = true;
             if (world.SoundEnabled)

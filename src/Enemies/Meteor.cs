@@ -17,7 +17,7 @@ public sealed class Meteor : EnemyBase
         Width = 16;
         Height = 16;
         Origin = new Vector2(8, 8);
-        Depth = -3000;
+        Depth = GameConstants.DEPTH_ENEMY_METEOR;
     }
 
     public override void Update(GameWorld world)

@@ -15,8 +15,8 @@ public sealed class Missile : EnemyBase
         Width = 16;
         Height = 8;
         Origin = new Vector2(8, 4);
-        Depth = 0;
-        ScoreValue = 90;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_MISSILE;
     }
 
     public override void Update(GameWorld world)

@@ -12,13 +12,13 @@ public sealed class MysteryTarget : EnemyBase
         Width = 16;
         Height = 16;
         Origin = new Vector2(8, 16);
-        Depth = 0;
+        Depth = GameConstants.DEPTH_INSTANCES;
         // Variant 1 scores 200 and variant 2 scores 300; anything else scores 100.
         ScoreValue = variant switch
         {
-            1 => 200,
-            2 => 300,
-            _ => 100,
+            1 => GameConstants.SCORE_MYSTERY_2,
+            2 => GameConstants.SCORE_MYSTERY_3,
+            _ => GameConstants.SCORE_MYSTERY_1,
         };
     }
 

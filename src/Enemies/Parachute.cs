@@ -12,7 +12,7 @@ public sealed class Parachute : EnemyBase
         Width = 16;
         Height = 16;
         Origin = new Vector2(8, 8);
-        Depth = -1000;
+        Depth = GameConstants.DEPTH_ENEMY_PARACHUTE;
     }
 
     public override void Update(GameWorld world)

@@ -15,8 +15,8 @@ public sealed class RadarDish : EnemyBase
         Width = 16;
         Height = 16;
         Origin = new Vector2(8, 16);
-        Depth = 0;
-        ScoreValue = 120;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_RADAR_DISH;
     }
 
     public override void Update(GameWorld world)
@@ -45,7 +45,7 @@ public sealed class RadarDish : EnemyBase
         // fromBomb through. Loops over a copy because explosions are spawned.
         foreach (Entity entity in world.Entities.ToArray())
         {
-            if (entity is Rocket rocket && entity.Alive && rocket.IsVisible(world.CameraX, world.CameraY, 32))
+            if (entity is Rocket rocket && entity.Alive && rocket.IsVisible(world.CameraX, world.CameraY, GameConstants.VISIBILITY_BORDER))
                 rocket.HitByProjectile(world, fromBomb);
         }
     }

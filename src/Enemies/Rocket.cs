@@ -20,8 +20,8 @@ public sealed class Rocket : EnemyBase
         Width = 16;
         Height = 32;
         Origin = new Vector2(8, 16);
-        Depth = 0;
-        ScoreValue = 50;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        ScoreValue = GameConstants.SCORE_ROCKET_GROUND;
     }
 
     public override void Update(GameWorld world)
@@ -47,7 +47,7 @@ public sealed class Rocket : EnemyBase
             MathF.Abs(Position.X - player.Position.X) < 200)
         {
             Primed = true;
-            _launchCountdown = _launchDelay * 60;
+            _launchCountdown = _launchDelay * GameConstants.ROOM_SPEED;
         }
 
         if (Primed && !Launched)
@@ -57,7 +57,7 @@ public sealed class Rocket : EnemyBase
             {
                 Launched = true;
                 // Launched rockets score 80 instead of 50.
-                ScoreValue = 80;
+                ScoreValue = GameConstants.SCORE_ROCKET_LAUNCHED;
                 if (world.SoundEnabled)
                     world.Resources.Play(ResourceKey.SfxEnemyRocket, 1f);
             }

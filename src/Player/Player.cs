@@ -37,8 +37,8 @@ public sealed class PlayerShip : Entity
         Width = 32;
         Height = 18;
         Origin = new Vector2(16, 9);
-        Depth = 0;
-        _fuelTimer = 60;
+        Depth = GameConstants.DEPTH_INSTANCES;
+        _fuelTimer = GameConstants.ROOM_SPEED;
     }
 
     public void ActivateWeaponsBoost()
@@ -128,7 +128,7 @@ public sealed class PlayerShip : Entity
         // 2.5 becomes about (1.77,1.77).
         float baseVelocity = 0;
         if (xAxis != 0 || yAxis != 0)
-            baseVelocity = BoostedEngines ? 3f : 2.5f;
+            baseVelocity = BoostedEngines ? GameConstants.PLAYER_SPEED_BOOSTED : GameConstants.PLAYER_SPEED;
 
         Vector2 movement;
         if (xAxis == 0 && yAxis == 0)
@@ -161,7 +161,7 @@ public sealed class PlayerShip : Entity
         // Confines the ship to a box relative to the camera, 40..200 across and 60..400 down; this
         // also applies under autopilot.
         Position.X = Math.Clamp(Position.X, world.CameraX + 40f, world.CameraX + 200f);
-        Position.Y = Math.Clamp(Position.Y, world.CameraY + 60f, world.CameraY + 400f);
+        Position.Y = Math.Clamp(Position.Y, world.CameraY + 60f, world.CameraY + GameConstants.VIEW_HEIGHT);
 
         if (BoostedWeapons)
         {
@@ -181,13 +181,13 @@ public sealed class PlayerShip : Entity
         _fuelTimer--;
         if (_fuelTimer <= 0)
         {
-            _fuelTimer = 60;
+            _fuelTimer = GameConstants.ROOM_SPEED;
             if (world.ZonesCleared)
                 world.Fuel = 100;
             else if (world.Mode == GameMode.Game)
             {
-                world.AddScore(10);
-                world.Fuel = Math.Max(0f, world.Fuel - 1.8f);
+                world.AddScore(GameConstants.SCORE_SURVIVAL);
+                world.Fuel = Math.Max(0f, world.Fuel - GameConstants.FUEL_DRAIN_PER_SECOND);
             }
         }
 
@@ -212,20 +212,20 @@ public sealed class PlayerShip : Entity
                 {
                     world.Resources.Play(ResourceKey.SfxShootNormal, 1f);
                 }
-                _bulletCountdown = 10;
+                _bulletCountdown = GameConstants.BULLET_COOLDOWN_FRAMES;
             }
 
             if (_bombCountdown > 0)
                 _bombCountdown--;
             // At most two bombs at once. PlayerBomb decrements ActiveBombs when it leaves the
             // screen or explodes.
-            if (bomb && _bombCountdown == 0 && world.ActiveBombs < 2)
+            if (bomb && _bombCountdown == 0 && world.ActiveBombs < GameConstants.MAX_BOMBS)
             {
                 world.Spawn(new PlayerBomb(new Vector2(Position.X + 10, Position.Y + 6)));
                 world.ActiveBombs++;
                 if (world.SoundEnabled)
                     world.Resources.Play(ResourceKey.SfxBomb, 1f);
-                _bombCountdown = 10;
+                _bombCountdown = GameConstants.BOMB_COOLDOWN_FRAMES;
             }
         }
 
@@ -304,7 +304,7 @@ public sealed class PlayerBullet : Entity
         Width = 3;
         Height = 1;
         Origin = new Vector2(0, 2);
-        Depth = 0;
+        Depth = GameConstants.DEPTH_INSTANCES;
     }
 
     public override void Update(GameWorld world)
@@ -314,7 +314,7 @@ public sealed class PlayerBullet : Entity
         // Off-screen culling is skipped while the terrain is resetting.
         if (world.TerrainResetting)
             return;
-        if (!IsVisible(world.CameraX, world.CameraY, 32))
+        if (!IsVisible(world.CameraX, world.CameraY, GameConstants.VISIBILITY_BORDER))
             Alive = false;
     }
 
@@ -344,7 +344,7 @@ public sealed class PlayerBomb : Entity
         Width = 8;
         Height = 8;
         Origin = new Vector2(4, 4);
-        Depth = 0;
+        Depth = GameConstants.DEPTH_INSTANCES;
     }
 
     public override void Update(GameWorld world)
@@ -378,7 +378,7 @@ public sealed class PlayerBomb : Entity
 
         if (world.TerrainResetting)
             return;
-        if (!IsVisible(world.CameraX, world.CameraY, 32))
+        if (!IsVisible(world.CameraX, world.CameraY, GameConstants.VISIBILITY_BORDER))
         {
             Alive = false;
             // Frees a bomb slot. Math.Max keeps the count from going negative.
