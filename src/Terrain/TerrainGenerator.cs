@@ -63,7 +63,7 @@ public sealed class TerrainGenerator
 	/// </summary>
 	public void OnRoomStart(GameWorld world)
 	{
-		float x = world.CameraX + 400f;
+		float x = world.CameraX + GameConstants.VIEW_WIDTH;
 		float y = world.CameraY + 200f;
 		ResetCursors(x, y);
 		_seedFloor = true;
@@ -127,7 +127,7 @@ public sealed class TerrainGenerator
 			case Zone.CityInterior:
 				world.TerrainColour = Color.Orange;
 				_terrainCityFloorX = _terrainFloorX;
-				_terrainCityCeilingY = world.CameraY - 16f;
+				_terrainCityCeilingY = world.CameraY - GameConstants.TILE_SIZE;
 				_lastTerrainCityFloorY = _terrainCityFloorY;
 				_lastTerrainCityCeilingY = _terrainCityCeilingY;
 				world.ZoneCountdown = 45f;
@@ -208,14 +208,14 @@ public sealed class TerrainGenerator
 		// ahead gives 26 tiles.
 		if (_seedFloor)
 		{
-			for (float x = _terrainFloorX; x >= world.CameraX; x -= 16f)
+			for (float x = _terrainFloorX; x >= world.CameraX; x -= GameConstants.TILE_SIZE)
 				SpawnTile(world, x, _terrainFloorY, TerrainKind.Floor);
 			_seedFloor = false;
 		}
 
 		if (_seedCeiling && world.Zone == Zone.Caves)
 		{
-			for (float x = _terrainCeilingX; x >= world.CameraX; x -= 16f)
+			for (float x = _terrainCeilingX; x >= world.CameraX; x -= GameConstants.TILE_SIZE)
 				SpawnTile(world, x, _terrainCeilingY, TerrainKind.Ceiling);
 			_seedCeiling = false;
 		}
@@ -225,7 +225,7 @@ public sealed class TerrainGenerator
 	{
 		// Generation pauses while the cursor is more than 464 px (400 plus four tiles) ahead of
 		// the camera.
-		if (world.CameraX + 400f <= _terrainFloorX - 16f * 4f)
+		if (world.CameraX + GameConstants.VIEW_WIDTH <= _terrainFloorX - GameConstants.TILE_SIZE * 4f)
 			return false;
 
 		// floorLimit is the highest the floor may climb, as an offset below the camera top. Caves
@@ -289,7 +289,7 @@ public sealed class TerrainGenerator
 				{
 					TerrainDir lastFloor = _lastTerrainFloor;
 					if (lastFloor == TerrainDir.N || lastFloor == TerrainDir.Ne)
-						_terrainFloorY -= 16f;
+						_terrainFloorY -= GameConstants.TILE_SIZE;
 					kind = TerrainKind.WallLeft;
 					current = TerrainDir.N;
 				}
@@ -311,19 +311,19 @@ public sealed class TerrainGenerator
 				{
 					if (_lastTerrainFloor == TerrainDir.Ne)
 					{
-						_terrainFloorX += 16f;
+						_terrainFloorX += GameConstants.TILE_SIZE;
 					}
 					else
 					{
 						TerrainDir lastFloor = _lastTerrainFloor;
 						if (lastFloor == TerrainDir.E || lastFloor == TerrainDir.Se)
 						{
-							_terrainFloorX += 16f;
-							_terrainFloorY += 16f;
+							_terrainFloorX += GameConstants.TILE_SIZE;
+							_terrainFloorY += GameConstants.TILE_SIZE;
 						}
 						else
 						{
-							_terrainFloorY += 16f;
+							_terrainFloorY += GameConstants.TILE_SIZE;
 						}
 					}
 					kind = TerrainKind.WallRight;
@@ -346,7 +346,7 @@ public sealed class TerrainGenerator
 
 	private bool GenerateCaveCeiling(GameWorld world, bool finish)
 	{
-		if (world.CameraX + 400f <= _terrainCeilingX - 16f * 4f)
+		if (world.CameraX + GameConstants.VIEW_WIDTH <= _terrainCeilingX - GameConstants.TILE_SIZE * 4f)
 			return false;
 
 		MoveDir move = MoveDir.Right;
@@ -410,7 +410,7 @@ public sealed class TerrainGenerator
 
 		// The cursor still moves while the ceiling is within 32 px of the camera top, but no tile
 		// is spawned there.
-		if (_terrainCeilingY - world.CameraY > 32f)
+		if (_terrainCeilingY - world.CameraY > GameConstants.HUD_BAND)
 			SpawnTile(world, _terrainCeilingX, _terrainCeilingY, kind);
 
 		if (--_ufoCountdown <= 0)
@@ -432,7 +432,7 @@ public sealed class TerrainGenerator
 	/// </summary>
 	private bool GenerateCityWall(GameWorld world, bool finish)
 	{
-		if (world.CameraX + 400f <= _terrainCityFloorX - 16f * 4f)
+		if (world.CameraX + GameConstants.VIEW_WIDTH <= _terrainCityFloorX - GameConstants.TILE_SIZE * 4f)
 			return false;
 
 		int move = 0;
@@ -462,19 +462,19 @@ public sealed class TerrainGenerator
 		// can only drop or stay; below 200 px it can only rise or stay.
 		_terrainCityFloorY += move switch
 		{
-			1 => -16f,
-			2 => 16f,
+			1 => -GameConstants.TILE_SIZE,
+			2 => GameConstants.TILE_SIZE,
 			_ => 0f
 		};
-		_terrainCityFloorX += 16f;
+		_terrainCityFloorX += GameConstants.TILE_SIZE;
 
 		float topAdjust = _lastRampart < 2 ? -32f : 0f;
 		float from = _lastTerrainCityFloorY;
 		// Fills the column from the previous top up to the new one. A last top of 200 and a new
 		// top of 152 give mid tiles at 184 and 168.
-		while (from - 16f > _terrainCityFloorY + topAdjust)
+		while (from - GameConstants.TILE_SIZE > _terrainCityFloorY + topAdjust)
 		{
-			from -= 16f;
+			from -= GameConstants.TILE_SIZE;
 			SpawnTile(world, _terrainCityFloorX, from, TerrainKind.BuildingMid);
 		}
 		SpawnTile(world, _terrainCityFloorX, _terrainCityFloorY + topAdjust, TerrainKind.BuildingFloor,
@@ -488,7 +488,7 @@ public sealed class TerrainGenerator
 		else if (_lastRampart == 3 && !_lastEnemyFloor)
 		{
 			if (world.Random(1) == 0)
-				world.Spawn(new Rocket(new Vector2(_terrainCityFloorX + 8f, _terrainCityFloorY - 16f)));
+				world.Spawn(new Rocket(new Vector2(_terrainCityFloorX + 8f, _terrainCityFloorY - GameConstants.TILE_SIZE)));
 			_lastEnemyFloor = false;
 		}
 
@@ -498,7 +498,7 @@ public sealed class TerrainGenerator
 
 	private bool GenerateCityInterior(GameWorld world, bool finish)
 	{
-		if (world.CameraX + 400f <= _terrainCityFloorX - 16f * 4f)
+		if (world.CameraX + GameConstants.VIEW_WIDTH <= _terrainCityFloorX - GameConstants.TILE_SIZE * 4f)
 			return false;
 
 		// _buildingWidth counts down once per column. It is bumped at 1 on odd ramparts, so
@@ -521,22 +521,22 @@ public sealed class TerrainGenerator
 			// floor drops at once and the ceiling may follow five columns later. This staging
 			// keeps the passage open.
 			bool goUp = _terrainCityFloorY - world.CameraY > maxHeight || _terrainCityFloorY - world.CameraY >= minHeight && world.Random(1) == 0;
-			_buildingHeight = 16f * (world.Random(20) + 4);
+			_buildingHeight = GameConstants.TILE_SIZE * (world.Random(20) + 4);
 			if (goUp)
 			{
 				// Clamps a rise so the floor ends at minHeight - 16. For example, an offset of
 				// 260, minHeight 200 and height 96 give a height of 76, and the floor settles at
 				// 184.
-				if (_terrainCityFloorY - world.CameraY - _buildingHeight < minHeight - 16f)
-					_buildingHeight = _terrainCityFloorY - minHeight - world.CameraY + 16f;
+				if (_terrainCityFloorY - world.CameraY - _buildingHeight < minHeight - GameConstants.TILE_SIZE)
+					_buildingHeight = _terrainCityFloorY - minHeight - world.CameraY + GameConstants.TILE_SIZE;
 				_buildingHeight = -_buildingHeight;
-				_terrainCityCeilingY = _terrainCityFloorY + _buildingHeight - 16f * (world.Random(3) + 3);
+				_terrainCityCeilingY = _terrainCityFloorY + _buildingHeight - GameConstants.TILE_SIZE * (world.Random(3) + 3);
 			}
 			else
 			{
-				if (_terrainCityFloorY - world.CameraY + _buildingHeight > maxHeight + 16f)
-					_buildingHeight = maxHeight - _terrainCityFloorY + world.CameraY + 16f;
-				_terrainCityFloorY += _buildingHeight + 16f;
+				if (_terrainCityFloorY - world.CameraY + _buildingHeight > maxHeight + GameConstants.TILE_SIZE)
+					_buildingHeight = maxHeight - _terrainCityFloorY + world.CameraY + GameConstants.TILE_SIZE;
+				_terrainCityFloorY += _buildingHeight + GameConstants.TILE_SIZE;
 			}
 		}
 		else if (_buildingWidth == -5)
@@ -549,7 +549,7 @@ public sealed class TerrainGenerator
 			_buildingWidth = (world.Random(4) + 4) * 2;
 		}
 
-		_terrainCityFloorX += 16f;
+		_terrainCityFloorX += GameConstants.TILE_SIZE;
 		// The rocky-floor cursor follows the city floor, so Cleared can continue from where the
 		// city ends.
 		_terrainFloorX = _terrainCityFloorX;
@@ -580,7 +580,7 @@ public sealed class TerrainGenerator
 
 	private bool GenerateCleared(GameWorld world, bool finish)
 	{
-		if (world.CameraX + 400f <= _terrainFloorX - 16f * 4f)
+		if (world.CameraX + GameConstants.VIEW_WIDTH <= _terrainFloorX - GameConstants.TILE_SIZE * 4f)
 			return false;
 
 		TerrainKind kind;
@@ -588,12 +588,12 @@ public sealed class TerrainGenerator
 		{
 			if (_terrainFloorY - world.CameraY <= 200f)
 				return true;
-			_terrainFloorY -= 16f;
+			_terrainFloorY -= GameConstants.TILE_SIZE;
 			kind = RandomFloorUp(world);
 		}
 		else if (_terrainFloorY - world.CameraY < 336f)
 		{
-			_terrainFloorY += 16f;
+			_terrainFloorY += GameConstants.TILE_SIZE;
 			kind = RandomFloorDown(world);
 		}
 		else
@@ -601,7 +601,7 @@ public sealed class TerrainGenerator
 			kind = TerrainKind.Floor;
 		}
 
-		_terrainFloorX += 16f;
+		_terrainFloorX += GameConstants.TILE_SIZE;
 		SpawnTile(world, _terrainFloorX, _terrainFloorY, kind);
 		// Clamped at 40, so the messages at 39 fire once and ZonesCleared is set once 40 is
 		// reached.
@@ -696,7 +696,7 @@ public sealed class TerrainGenerator
 		{
 			// Meteors are placed relative to the camera top. On playthrough 1, Random(14)
 			// returning 3 gives 60 + 48 = 108 px down.
-			int y = world.Playthrough == 1 ? 60 + world.Random(14) * 16 : -60 + world.Random(20) * 16;
+			int y = world.Playthrough == 1 ? 60 + world.Random(14) * GameConstants.TILE_SIZE : -60 + world.Random(20) * GameConstants.TILE_SIZE;
 			world.Spawn(new Meteor(new Vector2(_terrainFloorX, world.CameraY + y)));
 			_meteorCountdown = world.Random(world.Playthrough == 1 ? 2 : 1) + 1;
 		}
@@ -724,7 +724,7 @@ public sealed class TerrainGenerator
 	/// </summary>
 	private void SpawnCityWallEnemy(GameWorld world)
 	{
-		var pos = new Vector2(_terrainCityFloorX + 16f, _terrainCityFloorY - 16f);
+		var pos = new Vector2(_terrainCityFloorX + GameConstants.TILE_SIZE, _terrainCityFloorY - GameConstants.TILE_SIZE);
 		switch (world.Random(5))
 		{
 			case 0:
@@ -748,7 +748,7 @@ public sealed class TerrainGenerator
 
 	private void SpawnInteriorEnemy(GameWorld world)
 	{
-		var pos = new Vector2(_terrainCityFloorX + 16f, _terrainCityFloorY - 16f);
+		var pos = new Vector2(_terrainCityFloorX + GameConstants.TILE_SIZE, _terrainCityFloorY - GameConstants.TILE_SIZE);
 		if (_lastRampart == 2)
 		{
 			switch (world.Random(4))
@@ -800,17 +800,17 @@ public sealed class TerrainGenerator
 	{
 		if (downward)
 		{
-			while (from - 16f > to)
+			while (from - GameConstants.TILE_SIZE > to)
 			{
-				from -= 16f;
+				from -= GameConstants.TILE_SIZE;
 				SpawnTile(world, _terrainCityFloorX, from, TerrainKind.BuildingMid);
 			}
 		}
 		else
 		{
-			while (from + 16f < to)
+			while (from + GameConstants.TILE_SIZE < to)
 			{
-				from += 16f;
+				from += GameConstants.TILE_SIZE;
 				SpawnTile(world, _terrainCityFloorX, from, TerrainKind.BuildingMid);
 			}
 		}
@@ -837,12 +837,12 @@ public sealed class TerrainGenerator
 		{
 			case TerrainDir.N:
 			case TerrainDir.Ne:
-				_terrainFloorX += 16f;
-				_terrainFloorY -= 16f;
+				_terrainFloorX += GameConstants.TILE_SIZE;
+				_terrainFloorY -= GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.E:
 			case TerrainDir.Se:
-				_terrainFloorX += 16f;
+				_terrainFloorX += GameConstants.TILE_SIZE;
 				break;
 		}
 	}
@@ -861,15 +861,15 @@ public sealed class TerrainGenerator
 		{
 			case TerrainDir.N:
 			case TerrainDir.Ne:
-				_terrainFloorX += 16f;
+				_terrainFloorX += GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.E:
 			case TerrainDir.Se:
-				_terrainFloorX += 16f;
-				_terrainFloorY += 16f;
+				_terrainFloorX += GameConstants.TILE_SIZE;
+				_terrainFloorY += GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.S:
-				_terrainFloorY += 16f;
+				_terrainFloorY += GameConstants.TILE_SIZE;
 				break;
 		}
 	}
@@ -880,12 +880,12 @@ public sealed class TerrainGenerator
 		{
 			case TerrainDir.Ne:
 			case TerrainDir.E:
-				_terrainCeilingX += 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.Se:
 			case TerrainDir.S:
-				_terrainCeilingX += 16f;
-				_terrainCeilingY += 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
+				_terrainCeilingY += GameConstants.TILE_SIZE;
 				break;
 		}
 	}
@@ -895,16 +895,16 @@ public sealed class TerrainGenerator
 		switch (_lastTerrainCeiling)
 		{
 			case TerrainDir.N:
-				_terrainCeilingY -= 16f;
+				_terrainCeilingY -= GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.Ne:
 			case TerrainDir.E:
-				_terrainCeilingX += 16f;
-				_terrainCeilingY -= 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
+				_terrainCeilingY -= GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.Se:
 			case TerrainDir.S:
-				_terrainCeilingX += 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
 				break;
 		}
 	}
@@ -915,12 +915,12 @@ public sealed class TerrainGenerator
 		{
 			case TerrainDir.Ne:
 			case TerrainDir.E:
-				_terrainCeilingX += 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
 				break;
 			case TerrainDir.Se:
 			case TerrainDir.S:
-				_terrainCeilingX += 16f;
-				_terrainCeilingY += 16f;
+				_terrainCeilingX += GameConstants.TILE_SIZE;
+				_terrainCeilingY += GameConstants.TILE_SIZE;
 				break;
 		}
 	}

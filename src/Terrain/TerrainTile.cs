@@ -20,7 +20,7 @@ public sealed class TerrainTile : Entity
     private bool IsFloor { get; }
     private int BuildingType { get; }
 
-    public override Rectangle Bounds => new((int)Position.X, (int)Position.Y, 16, 16);
+    public override Rectangle Bounds => new((int)Position.X, (int)Position.Y, GameConstants.TILE_SIZE, GameConstants.TILE_SIZE);
 
     public TerrainTile(Vector2 position, TerrainKind kind, int buildingType = 0, Color? terrainColour = null)
     {
@@ -34,14 +34,14 @@ public sealed class TerrainTile : Entity
         IsFloor = kind is TerrainKind.Floor or TerrainKind.FloorUp1 or TerrainKind.FloorUp2 or TerrainKind.FloorUpSpike or
             TerrainKind.FloorDown1 or TerrainKind.FloorDown2 or TerrainKind.FloorDownSpike ||
             kind == TerrainKind.BuildingFloor;
-        Width = 16;
-        Height = 16;
+        Width = GameConstants.TILE_SIZE;
+        Height = GameConstants.TILE_SIZE;
         // Building pieces sort at a different depth from the rest, so building walls and other
         // terrain layer in a fixed order.
         Depth = (kind == TerrainKind.BuildingFloor || kind == TerrainKind.BuildingCeiling ||
                  kind == TerrainKind.BuildingMid)
-            ? -6000
-            : -4000;
+            ? GameConstants.DEPTH_TERRAIN_CITY
+            : GameConstants.DEPTH_TERRAIN;
 
         (Rectangle box, Vector2[]? tri) = CreateFixture(kind);
         _localBox = box;
@@ -104,16 +104,16 @@ public sealed class TerrainTile : Entity
         {
             // Fill stops 32 above cameraY + 400. With cameraY 0 and the tile at Y 300, earth goes
             // at 316 through 364.
-            float limit = cameraY + 400f - 32f;
-            for (float y = Position.Y + 16f; y < limit; y += 16f)
+            float limit = cameraY + GameConstants.VIEW_HEIGHT - GameConstants.HUD_BAND;
+            for (float y = Position.Y + GameConstants.TILE_SIZE; y < limit; y += GameConstants.TILE_SIZE)
                 DrawTexture(spriteBatch, earth, _terrainColour, new Vector2(Position.X, y));
         }
         else if (IsCeiling)
         {
             // With cameraY 0 and the tile at Y 100, earth goes at 84, 68, 52 and 36; 20 is not
             // above 32.
-            float limit = cameraY + 32f;
-            for (float y = Position.Y - 16f; y > limit; y -= 16f)
+            float limit = cameraY + GameConstants.HUD_BAND;
+            for (float y = Position.Y - GameConstants.TILE_SIZE; y > limit; y -= GameConstants.TILE_SIZE)
                 DrawTexture(spriteBatch, earth, _terrainColour, new Vector2(Position.X, y));
         }
     }
@@ -153,14 +153,14 @@ public sealed class TerrainTile : Entity
 
         if (Kind == TerrainKind.BuildingFloor)
         {
-            float limit = cameraY + 400f - 32f;
-            for (float y = Position.Y + 16f; y < limit; y += 16f)
+            float limit = cameraY + GameConstants.VIEW_HEIGHT - GameConstants.HUD_BAND;
+            for (float y = Position.Y + GameConstants.TILE_SIZE; y < limit; y += GameConstants.TILE_SIZE)
                 DrawTexture(spriteBatch, back, Color.White, new Vector2(Position.X, y));
         }
         else
         {
-            float limit = cameraY + 32f;
-            for (float y = Position.Y - 16f; y > limit; y -= 16f)
+            float limit = cameraY + GameConstants.HUD_BAND;
+            for (float y = Position.Y - GameConstants.TILE_SIZE; y > limit; y -= GameConstants.TILE_SIZE)
                 DrawTexture(spriteBatch, back, Color.White, new Vector2(Position.X, y));
         }
     }

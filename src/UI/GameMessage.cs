@@ -84,7 +84,7 @@ public sealed class GameMessage
         {
             // Centring measures the whole text within a 400-wide area, so the line does not shift
             // while typing.
-            float x = CenterText1 ? (400f - ArcadeText.Measure(font, Text1).X) / 2 : Text1X;
+            float x = CenterText1 ? (GameConstants.VIEW_WIDTH - ArcadeText.Measure(font, Text1).X) / 2 : Text1X;
             ArcadeText.Draw(spriteBatch, font, shown1, new Vector2(x, Text1Y), colour);
         }
 
@@ -101,7 +101,7 @@ public sealed class GameMessage
         string shown2 = Text2[..Math.Min(Text2.Length, (int)_char2)];
         if (shown2.Length > 0)
         {
-            float x = CenterText2 ? (400f - ArcadeText.Measure(font, Text2).X) / 2 : Text2X;
+            float x = CenterText2 ? (GameConstants.VIEW_WIDTH - ArcadeText.Measure(font, Text2).X) / 2 : Text2X;
             ArcadeText.Draw(spriteBatch, font, shown2, new Vector2(x, Text2Y), colour);
         }
     }

@@ -9,14 +9,14 @@ public sealed class Hud
     {
         var font=resources.GetFont(ResourceKey.ArcadeFont);
         if(font==null)return;
-        float w=400f,h=400f;
+        float w=GameConstants.VIEW_WIDTH,h=GameConstants.VIEW_HEIGHT;
         // Positions are given on a 640-wide layout: scale = 400/640 = 0.625, so 470 becomes
         // 293.75.
         float scale=w/640f;
         bool gameplayHud=world.Mode is GameMode.Demo or GameMode.Game or GameMode.Paused;
         var pixel=resources.GetTexture(ResourceKey.WhitePixel);
         // A black 32-high strip behind the lives and zone text, drawn only in gameplay modes.
-        if(gameplayHud&&pixel!=null)spriteBatch.Draw(pixel,new Rectangle(0,(int)(h-32f),(int)MathF.Ceiling(w),32),Color.Black);
+        if(gameplayHud&&pixel!=null)spriteBatch.Draw(pixel,new Rectangle(0,(int)(h-GameConstants.HUD_BAND),(int)w,(int)GameConstants.HUD_BAND),Color.Black);
         string score=world.Score.ToString();
         ArcadeText.Draw(spriteBatch,font,"1UP",new Vector2(30,5),Color.White);
         ArcadeText.Draw(spriteBatch,font,score,new Vector2(30,20),Color.Yellow);
@@ -64,7 +64,7 @@ public sealed class Hud
     }
     private static void DrawCentered(SpriteBatch sb,SpriteFont font,string text,float y,Color color)
     {
-        float w=400f;
+        float w=GameConstants.VIEW_WIDTH;
         var sz=ArcadeText.Measure(font,text);
         ArcadeText.Draw(sb,font,text,new((w-sz.X)/2,y),color);
     }

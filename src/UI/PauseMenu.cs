@@ -34,7 +34,7 @@ public sealed class PauseMenu
         var font=resources.GetFont(ResourceKey.ArcadeFont);
         var pixel=resources.GetTexture(ResourceKey.WhitePixel);
         // A translucent dark-green overlay (alpha 180) dims the game behind the menu.
-        if(pixel!=null)spriteBatch.Draw(pixel,new Rectangle(0,0,(int)MathF.Ceiling(400f),(int)MathF.Ceiling(400f)),new Color(0,40,0,180));
+        if(pixel!=null)spriteBatch.Draw(pixel,new Rectangle(0,0,(int)GameConstants.VIEW_WIDTH,(int)GameConstants.VIEW_HEIGHT),new Color(0,40,0,180));
         if(font==null)return;
         DrawCentered(spriteBatch,font,"PAUSED",100,Color.White);
         string[] options={"RETURN TO GAME","QUIT TO TITLE","QUIT TO DESKTOP"};
@@ -44,6 +44,6 @@ public sealed class PauseMenu
     private static void DrawCentered(SpriteBatch sb,SpriteFont font,string text,float y,Color color)
     {
         var sz=ArcadeText.Measure(font,text);
-        ArcadeText.Draw(sb,font,text,new((400f-sz.X)/2,y),color);
+        ArcadeText.Draw(sb,font,text,new((GameConstants.VIEW_WIDTH-sz.X)/2,y),color);
     }
 }

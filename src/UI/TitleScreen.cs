@@ -193,7 +193,7 @@ public sealed class TitleScreen
     private static void DrawCentered(SpriteBatch sb,SpriteFont font,string text,float y,Color color)
     {
         // Centred across the 400-wide view.
-        float w=400f;
+        float w=GameConstants.VIEW_WIDTH;
         var sz=ArcadeText.Measure(font,text);
         ArcadeText.Draw(sb,font,text,new((w-sz.X)/2,y),color);
     }

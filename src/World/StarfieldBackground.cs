@@ -42,14 +42,14 @@ public sealed class StarfieldBackground
         {
             // 2 × 1.5 = 3 units per step. The offset wraps at 400, the width of each copy.
             _scrollX += world.ScrollSpeed * 1.5f;
-            if (_scrollX >= 400) _scrollX -= 400;
+            if (_scrollX >= GameConstants.VIEW_WIDTH) _scrollX -= GameConstants.VIEW_WIDTH;
         }
     }
 
     public void Draw(SpriteBatch spriteBatch, ResourceManager resources, GameWorld world)
     {
-        int width = (int)MathF.Ceiling(400f);
-        int height = (int)MathF.Ceiling(400f);
+        int width = (int)GameConstants.VIEW_WIDTH;
+        int height = (int)GameConstants.VIEW_HEIGHT;
         // The layers are placed at the camera origin, so they stay fixed on screen while the world
         // scrolls.
         var rect = new Rectangle((int)world.CameraX, (int)world.CameraY, width, height);
@@ -66,7 +66,7 @@ public sealed class StarfieldBackground
             float x = world.CameraX - _scrollX;
             spriteBatch.Draw(backgroundFour, new Rectangle((int)x, (int)world.CameraY, width, height), Color.White);
             // The second copy sits 400 to the right and fills the gap as the first scrolls left.
-            spriteBatch.Draw(backgroundFour, new Rectangle((int)(x + 400f), (int)world.CameraY,
+            spriteBatch.Draw(backgroundFour, new Rectangle((int)(x + GameConstants.VIEW_WIDTH), (int)world.CameraY,
                 width, height), Color.White);
         }
     }
