@@ -136,7 +136,7 @@ public sealed class TerrainTile : Entity
 
         ResourceKey frameKey = Kind == TerrainKind.BuildingCeiling
             ? (BuildingType == 4 ? ResourceKey.TerrainBuildingCeiling1 : ResourceKey.TerrainBuildingCeiling0)
-            : (ResourceKey)(80 + style);
+            : ResourceKey.TerrainBuildingFloor0 + style;
 
         DrawTexture(spriteBatch, resources.GetTexture(frameKey), Color.White, Position);
 
@@ -177,10 +177,10 @@ public sealed class TerrainTile : Entity
     /// </summary>
     private static (Rectangle, Vector2[]?) CreateFixture(TerrainKind kind) => kind switch
     {
-        TerrainKind.Floor => (new Rectangle(0, 26 - 12, 16, 2), null),
-        TerrainKind.Ceiling => (new Rectangle(0, 10 - 10, 16, 2), null),
+        TerrainKind.Floor => (new Rectangle(0, 14, 16, 2), null),
+        TerrainKind.Ceiling => (new Rectangle(0, 0, 16, 2), null),
         TerrainKind.WallLeft => (new Rectangle(14, 0, 2, 16), null),
-        TerrainKind.WallRight => (new Rectangle(6 - 6, 0, 2, 16), null),
+        TerrainKind.WallRight => (new Rectangle(0, 0, 2, 16), null),
         TerrainKind.BuildingFloor or TerrainKind.BuildingCeiling or TerrainKind.BuildingMid =>
             (new Rectangle(0, 0, 16, 16), null),
         TerrainKind.FloorUp1 or TerrainKind.FloorUp2 or TerrainKind.FloorUpSpike =>

@@ -139,13 +139,13 @@ public sealed class TitleScreen
         // The first rocket row is a static frame.
         DrawEnemy(spriteBatch,resources,ResourceKey.Rocket0,x1,115);
         // Clamp keeps each frame inside its sprite set, e.g. UFO at exactly 4.0 shows frame 3.
-        DrawEnemy(spriteBatch,resources,(ResourceKey)(((int)ResourceKey.Rocket0)+Math.Clamp((int)_animRocket,4,6)),x1,150);
-        DrawEnemy(spriteBatch,resources,(ResourceKey)(((int)ResourceKey.Missile0)+Math.Clamp((int)_animMissile,0,2)),x1,185);
-        DrawEnemy(spriteBatch,resources,(ResourceKey)(((int)ResourceKey.Ufo0)+Math.Clamp((int)_animUfo,0,3)),x1,220);
-        DrawEnemy(spriteBatch,resources,(ResourceKey)(((int)ResourceKey.Radar0)+Math.Clamp((int)_animRadar,0,8)),x1,255);
+        DrawEnemy(spriteBatch,resources,ResourceKey.Rocket0+Math.Clamp((int)_animRocket,4,6),x1,150);
+        DrawEnemy(spriteBatch,resources,ResourceKey.Missile0+Math.Clamp((int)_animMissile,0,2),x1,185);
+        DrawEnemy(spriteBatch,resources,ResourceKey.Ufo0+Math.Clamp((int)_animUfo,0,3),x1,220);
+        DrawEnemy(spriteBatch,resources,ResourceKey.Radar0+Math.Clamp((int)_animRadar,0,8),x1,255);
         DrawEnemy(spriteBatch,resources,ResourceKey.FuelTank,x1,290);
         DrawEnemy(spriteBatch,resources,ResourceKey.FuelBoost,x2,115);
-        DrawEnemy(spriteBatch,resources,(ResourceKey)(((int)ResourceKey.Gunship0)+Math.Clamp((int)_animGunship,0,4)),x2,165);
+        DrawEnemy(spriteBatch,resources,ResourceKey.Gunship0+Math.Clamp((int)_animGunship,0,4),x2,165);
         DrawEnemy(spriteBatch,resources,ResourceKey.EndLevelBase,x2,200);
         DrawEnemy(spriteBatch,resources,ResourceKey.MysteryTarget,x2,235);
         DrawEnemy(spriteBatch,resources,ResourceKey.Parachute,x2,270);
@@ -182,8 +182,7 @@ public sealed class TitleScreen
             else colour=GameWorld.ColourFromCycle(colourIndex);
             // Rows at y = 100, 125, ... 325.
             int y=75+(i+1)*25;
-            float rankX=90f;
-            ArcadeText.Draw(spriteBatch,font,rank,new(rankX,y),colour);
+            ArcadeText.Draw(spriteBatch,font,rank,new(90f,y),colour);
             string score=$"{world.HighScores.Ranks[i]} PTS";
             var sz=ArcadeText.Measure(font,score);
             // Scores are right-aligned to x = 315.
