@@ -101,7 +101,6 @@ public class GameContext
         float scaleX = renderWidth / (float)virtualW;
         float scaleY = renderHeight / (float)virtualH;
         ScaleMatrix = Matrix.CreateScale(scaleX, scaleY, 1f);
-        Matrix.Invert(ScaleMatrix);
     }
 
     public void GetInputState()

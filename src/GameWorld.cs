@@ -191,7 +191,6 @@ public sealed class GameWorld
         Fuel = 100;
         ScoreThisLife = 0;
         // In demo mode GameStep carries over between rooms; in game mode it restarts at 0.
-        GameStep = Mode == GameMode.Demo ? GameStep : 0;
         if (Mode == GameMode.Game) GameStep = 0;
         CameraX = 0;
         CameraY = 0;

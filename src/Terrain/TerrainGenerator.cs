@@ -287,8 +287,7 @@ public sealed class TerrainGenerator
 				// stays in the current column, lifted one row after a rise.
 				if (world.Zone != Zone.Caves && _lastTerrainFloor != TerrainDir.S && world.Random(3) == 0)
 				{
-					TerrainDir lastFloor = _lastTerrainFloor;
-					if (lastFloor == TerrainDir.N || lastFloor == TerrainDir.Ne)
+					if (_lastTerrainFloor == TerrainDir.N || _lastTerrainFloor == TerrainDir.Ne)
 						_terrainFloorY -= GameConstants.TILE_SIZE;
 					kind = TerrainKind.WallLeft;
 					current = TerrainDir.N;
@@ -315,8 +314,7 @@ public sealed class TerrainGenerator
 					}
 					else
 					{
-						TerrainDir lastFloor = _lastTerrainFloor;
-						if (lastFloor == TerrainDir.E || lastFloor == TerrainDir.Se)
+						if (_lastTerrainFloor == TerrainDir.E || _lastTerrainFloor == TerrainDir.Se)
 						{
 							_terrainFloorX += GameConstants.TILE_SIZE;
 							_terrainFloorY += GameConstants.TILE_SIZE;

@@ -35,7 +35,7 @@ public sealed class Hud
             // A zero or negative width draws nothing.
             if(fuelWidth>0)spriteBatch.Draw(gauge1,new Vector2(gaugeX,10),new Rectangle(0,0,fuelWidth,gauge1.Height),Color.White);
         }
-        var icon=resources.GetTexture((world.Settings.SoundEnabled?ResourceKey.SoundIcon1:ResourceKey.SoundIcon0));
+        var icon=resources.GetTexture(world.Settings.SoundEnabled?ResourceKey.SoundIcon1:ResourceKey.SoundIcon0);
         if(icon!=null)spriteBatch.Draw(icon,new Vector2(w-30f,10),Color.White);
         if(world.Mode==GameMode.Game)
         {
@@ -48,8 +48,7 @@ public sealed class Hud
                     spriteBatch.Draw(life,new Vector2(50+i*45,h-10),null,Color.White,0,new Vector2(life.Width/2f,life.Height/2f),1,SpriteEffects.None,0);
             }
             // Zones without a label map to an empty string, and no text is drawn for them.
-            string zoneTextLabel=world.Zone switch{Zone.Mountains=>"MOUNTAIN ZONE",Zone.Caves=>"CAVE ZONE",Zone.Meteors=>"METEOR ZONE",Zone.CityWall=>"CITY WALL ZONE",Zone.CityInterior=>"CITY INTERIOR ZONE",Zone.CityTarget=>"MISSION TARGET ZONE",Zone.Cleared=>"CLEARED",_=>""};
-            string zoneText=zoneTextLabel;
+            string zoneText=world.Zone switch{Zone.Mountains=>"MOUNTAIN ZONE",Zone.Caves=>"CAVE ZONE",Zone.Meteors=>"METEOR ZONE",Zone.CityWall=>"CITY WALL ZONE",Zone.CityInterior=>"CITY INTERIOR ZONE",Zone.CityTarget=>"MISSION TARGET ZONE",Zone.Cleared=>"CLEARED",_=>""};
             if(zoneText.Length>0)
             {
                 var sz=ArcadeText.Measure(font,zoneText);
