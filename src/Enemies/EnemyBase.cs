@@ -1,4 +1,6 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using TerrainRaider.Resources;
 
 namespace TerrainRaider.Enemies;
 
@@ -31,9 +33,9 @@ public abstract class EnemyBase : Entity
     public override void Update(GameWorld world)
         => CullIfLeftScreen(world);
 
-    protected void DrawFrame(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Resources.ResourceManager resources, Resources.ResourceKey key, Color tint)
+    protected void DrawFrame(SpriteBatch spriteBatch, ResourceManager resources, ResourceKey key, Color tint)
     {
-        Microsoft.Xna.Framework.Graphics.Texture2D? texture = resources.GetTexture(key);
+        Texture2D? texture = resources.GetTexture(key);
         if (texture is null)
             return;
         // Collision size is overwritten with the texture size on every draw, so constructor sizes
@@ -43,6 +45,6 @@ public abstract class EnemyBase : Entity
         // A zero origin means centre; nonzero origins from constructors are kept.
         if (Origin == Vector2.Zero)
             Origin = new Vector2(texture.Width / 2f, texture.Height / 2f);
-        spriteBatch.Draw(texture, Position, null, tint, 0, Origin, 1, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
+        spriteBatch.Draw(texture, Position, null, tint, 0, Origin, 1, SpriteEffects.None, 0);
     }
 }

@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System;
 
@@ -63,7 +64,7 @@ public sealed class PlayerInput
         }
 
         // The gamepad is read directly for player one only. The keyboard goes through the context.
-        GamePadState gp = GamePad.GetState(Microsoft.Xna.Framework.PlayerIndex.One);
+        GamePadState gp = GamePad.GetState(PlayerIndex.One);
 
         // Both sticks and the D-pad add into the same counters as the keys. Opposite inputs
         // cancel, so left key plus right stick gives 0.
@@ -129,7 +130,7 @@ public sealed class PlayerInput
         _previousCancel = cancelDown;
     }
 
-    private static void ApplyStick(Microsoft.Xna.Framework.Vector2 stick, ref int x, ref int y)
+    private static void ApplyStick(Vector2 stick, ref int x, ref int y)
     {
         if (stick.X < -STICK_DEADZONE)
         {

@@ -155,14 +155,14 @@ public sealed class ResourceManager
         (ResourceKey.SfxSoundOn, "Audio/SFX/snd_sound_on")
     ];
 
-    private ContentManager content;
+    private ContentManager _content;
     private readonly Dictionary<ResourceKey, Texture2D> _textures;
     private readonly Dictionary<ResourceKey, SpriteFont> _fonts;
     private readonly Dictionary<ResourceKey, SoundEffect> _sounds;
 
     public ResourceManager(ContentManager content)
     {
-        this.content = content;
+        _content = content;
         _textures = [];
         _fonts = [];
         _sounds = [];
@@ -283,7 +283,7 @@ public sealed class ResourceManager
 
         try
         {
-            _textures[key] = content.Load<Texture2D>(path);
+            _textures[key] = _content.Load<Texture2D>(path);
         }
         catch (Exception ex)
         {
@@ -304,7 +304,7 @@ public sealed class ResourceManager
 
         try
         {
-            SpriteFont font = content.Load<SpriteFont>(path);
+            SpriteFont font = _content.Load<SpriteFont>(path);
             MakeFontPixelPerfect(font);
             _fonts[key] = font;
         }
@@ -346,7 +346,7 @@ public sealed class ResourceManager
 
         try
         {
-            _sounds[key] = content.Load<SoundEffect>(path);
+            _sounds[key] = _content.Load<SoundEffect>(path);
         }
         catch (Exception ex)
         {
