@@ -6,7 +6,7 @@ namespace TerrainRaider.Enemies;
 
 public sealed class Missile : EnemyBase
 {
-    private float _acceleration = 4f;
+    private float _speed = 4f;
     private float _animation;
 
     public Missile(Vector2 position)
@@ -23,8 +23,8 @@ public sealed class Missile : EnemyBase
     {
         base.Update(world);
         // Speed grows 0.1 per update from 4.1, reaching 10 pixels per update after 60 updates.
-        _acceleration += 0.1f;
-        Position.X -= _acceleration;
+        _speed += 0.1f;
+        Position.X -= _speed;
         _animation = (_animation + 0.5f) % 3f;
     }
 

@@ -6,7 +6,7 @@ namespace TerrainRaider.Enemies;
 
 public sealed class Rocket : EnemyBase
 {
-    private float _acceleration = 0.4f;
+    private float _speed = 0.4f;
     private bool _launchConfigured;
     private float _launchDelay;
     private float _launchCountdown;
@@ -65,8 +65,8 @@ public sealed class Rocket : EnemyBase
 
         if (Launched)
         {
-            _acceleration += 0.1f;
-            Position.Y -= _acceleration;
+            _speed += 0.1f;
+            Position.Y -= _speed;
         }
 
         _animation += 0.5f;
